@@ -1,5 +1,4 @@
 using AnalyseToolExtension.Query;
-using AnalyseToolExtension.Update;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
