@@ -51,10 +51,11 @@ namespace LabelReprinter
 
         private async void UnitSearch(string unitId)
         {
-            // The boxes are cleared before validation, so a failed search never shows the previous
-            // unit's data.
+            // The boxes and the label are cleared before validation, so a failed search never shows
+            // or prints the previous unit's data.
             this.Dispatcher.Invoke(() =>  
                 {
+                    _label = string.Empty;
                     UnitIdBox.Text = unitId; 
                     UnitIdTypeBox.Text = string.Empty;
                     PartTypeBox.Text = string.Empty;
@@ -140,9 +141,9 @@ namespace LabelReprinter
             //push unitInfo
             unitInfo.NextUnitId = dstId;
             _unitInfo = unitInfo;
-            // The last EOL run at this station is used. Last() throws when the unit has no run
-            // there.
-            var eolEvaInfo = unitInfo?.EvaInfo?.FindAll(ei => ei.Station == "CV_EOL1_L01S01").Last();
+            // The last EOL run at this station is used. A unit with no run there gets none, and so
+            // the missing parameters message.
+            var eolEvaInfo = unitInfo?.EvaInfo?.FindAll(ei => ei.Station == "CV_EOL1_L01S01").LastOrDefault();
             var eolTestPlanParameters = await GetTestPlanParameters(eolEvaInfo?.KeyPrt, eolEvaInfo?.SeqKey);
             if (eolTestPlanParameters == null || eolTestPlanParameters?.Count <= 0)
             {
