@@ -228,15 +228,17 @@ namespace LabelReprinter
                 cmd.BindByName = true;
                 cmd.Parameters.Add(new OracleParameter("key", (object)key ?? DBNull.Value));
                 cmd.Parameters.Add(new OracleParameter("seq", (object)seq ?? DBNull.Value));
-                var tiReader = await cmd.ExecuteReaderAsync(token);
-                while (await tiReader.ReadAsync(token))
+                using (var tiReader = await cmd.ExecuteReaderAsync(token))
                 {
-                    // Rows are keyed by parameter number, and the value is the comment column. A
-                    // repeated number makes Add throw.
-                    rtn.Add(tiReader["VALUE_NR"].ToString(), tiReader["VALUE_COMMENT"].ToString());
-                }
+                    while (await tiReader.ReadAsync(token))
+                    {
+                        // Rows are keyed by parameter number, and the value is the comment column. A
+                        // repeated number makes Add throw.
+                        rtn.Add(tiReader["VALUE_NR"].ToString(), tiReader["VALUE_COMMENT"].ToString());
+                    }
 
-                tiReader.Close();
+                    tiReader.Close();
+                }
             }
 
             return rtn;
@@ -253,12 +255,14 @@ namespace LabelReprinter
                 cmd.BindByName = true;
                 cmd.Parameters.Add(new OracleParameter("key", (object)key ?? DBNull.Value));
                 cmd.Parameters.Add(new OracleParameter("seq", (object)seq ?? DBNull.Value));
-                var tiReader = await cmd.ExecuteReaderAsync(token);
-                if (await tiReader.ReadAsync(token))
+                using (var tiReader = await cmd.ExecuteReaderAsync(token))
                 {
-                    rtn = tiReader.GetDateTime(0);
+                    if (await tiReader.ReadAsync(token))
+                    {
+                        rtn = tiReader.GetDateTime(0);
+                    }
+                    tiReader.Close();
                 }
-                tiReader.Close();
             }
             return rtn;
         }
