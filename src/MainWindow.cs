@@ -31,12 +31,19 @@ namespace LabelReprinter
         private string _label;
 
         /// <summary>
-        /// This is async void, so any failure while connecting is not observed by the constructor.
+        /// A failure while connecting is shown, and each search connects again.
         /// The system default printer is preselected in the list.
         /// </summary>
         public async void Connect()
         {
-            await MesClient.Connect();
+            try
+            {
+                await MesClient.Connect();
+            }
+            catch (Exception exception)
+            {
+                MessageBox.Show(exception.Message);
+            }
             this.Dispatcher.Invoke(() =>
             {
                 PrintersBox.ItemsSource = PrinterSettings.InstalledPrinters.Cast<string>();
@@ -49,7 +56,7 @@ namespace LabelReprinter
        
 
 
-        private async void UnitSearch(string unitId)
+        private async Task UnitSearch(string unitId)
         {
             // The boxes and the label are cleared before validation, so a failed search never shows
             // or prints the previous unit's data.
@@ -267,7 +274,7 @@ namespace LabelReprinter
             return rtn;
         }
 
-        private void InputTextBox_OnPreviewKeyDown(object sender, KeyEventArgs e)
+        private async void InputTextBox_OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
             // Only Enter triggers a search. The input box is cleared first, so the next scan
             // starts empty.
@@ -278,7 +285,15 @@ namespace LabelReprinter
                 srcString = InputTextBox.Text;
                 InputTextBox.Text = string.Empty;
             });
-            UnitSearch(srcString);
+            try
+            {
+                await UnitSearch(srcString);
+            }
+            catch (Exception exception)
+            {
+                // A failed search is shown, so it does not end the application.
+                MessageBox.Show(exception.Message);
+            }
         }
 
         private void PrintButton_OnClick(object sender, RoutedEventArgs e)
