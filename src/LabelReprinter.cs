@@ -1,12 +1,9 @@
 using AnalyseToolExtension.Query;
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using System.Windows;
-using System.Windows.Input;
 
 namespace LabelReprinter
 {

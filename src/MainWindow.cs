@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing.Printing;
 using System.Linq;
-using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -11,7 +10,6 @@ using System.Windows.Input;
 using AnalyseToolExtension.Clients;
 using AnalyseToolExtension.DataObjects;
 using AnalyseToolExtension.Query;
-using LabelReprinter;
 using Oracle.ManagedDataAccess.Client;
 
 namespace LabelReprinter
