@@ -45,9 +45,7 @@ namespace LabelReprinter
             this.Dispatcher.Invoke(() =>
             {
                 PrintersBox.ItemsSource = PrinterSettings.InstalledPrinters.Cast<string>();
-                var p = new PrinterSettings();
-                var name = p.PrinterName;
-                PrintersBox.SelectedItem = name;
+                PrintersBox.SelectedItem = new PrinterSettings().PrinterName;
             });
         }
 
