@@ -118,11 +118,11 @@ namespace LabelReprinter
                 // An active build entry is one that is not a part and has no removal time. It
                 // names the unit this one is currently built into, and that unit becomes the
                 // target.
-                var preUnit = unitInfo?.BuildInfos?.Find(bi => !bi.IsPart && !bi.Removed.HasValue);
-                if (preUnit != null)
+                var parentUnit = unitInfo?.BuildInfos?.Find(bi => !bi.IsPart && !bi.Removed.HasValue);
+                if (parentUnit != null)
                 {
                     srcId = unitInfo.UnitId;
-                    dstId = unitInfo.BuildInfos.Find(bi => !bi.IsPart && !bi.Removed.HasValue).UnitId;
+                    dstId = parentUnit.UnitId;
                 }
                 else
                 {
