@@ -94,7 +94,6 @@ namespace LabelReprinter
             // predecessor is the source and the scanned id is the target.
             if (!string.IsNullOrEmpty(unitInfo?.PreUnitId) && unitInfo?.PreUnitId != unitId && string.IsNullOrEmpty(unitInfo?.NextUnitId))
             {
-                //first
                 srcId = unitInfo.PreUnitId;
                 dstId = unitId;
                 isFirst = false;
@@ -105,7 +104,6 @@ namespace LabelReprinter
             // false.
             if (!string.IsNullOrEmpty(unitInfo?.NextUnitId) && unitInfo?.NextUnitId != unitId && string.IsNullOrEmpty(unitInfo?.PreUnitId))
             {
-                //second
                 srcId = unitId;
                 dstId = unitInfo.NextUnitId;
                 isFirst = true;
